@@ -32,12 +32,14 @@ namespace Rebex
 		/// </summary>
 		public object End(string method)
 		{
-			// End may be called only once. It does not wait, so callers wait first, as
-			// ProxyBase.End does.
+			// End may be called only once, and throws the operation's error. It does not wait,
+			// so callers wait first, as ProxyBase.End does.
 			if(_endCalled)
 				throw new InvalidOperationException(Messages.GetString("EndAlreadyCalled", method));
 				
 			_endCalled = true;
+			if(_error != null)
+				throw _error;
 			return _result;
 		}
 

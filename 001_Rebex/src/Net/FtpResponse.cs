@@ -13,6 +13,41 @@ namespace Rebex.Net
 	public class FtpResponse
 	{		
 		/// <summary>
+		/// Accepts a reply of any group.
+		/// </summary>
+		public const int CodeNone = -1;
+
+		/// <summary>
+		/// Accepts only a positive completion reply (2xx).
+		/// </summary>
+		public const int CodeComplete = 2;
+
+		/// <summary>
+		/// Group of a reset response that holds no reply yet.
+		/// </summary>
+		public const int GroupNone = 0;
+
+		/// <summary>
+		/// Positive preliminary reply (1xx).
+		/// </summary>
+		public const int GroupPreliminary = 1;
+
+		/// <summary>
+		/// Positive completion reply (2xx).
+		/// </summary>
+		public const int GroupComplete = 2;
+
+		/// <summary>
+		/// Positive intermediate reply (3xx).
+		/// </summary>
+		public const int GroupIntermediate = 3;
+
+		/// <summary>
+		/// Transient negative reply (4xx), such as 426 for an aborted transfer.
+		/// </summary>
+		public const int GroupAborted = 4;
+
+		/// <summary>
 		/// Return code of the server reply.
 		/// </summary>
 		private int _code;
