@@ -315,7 +315,7 @@ namespace Rebex.Net
 			if (localOffset < 0) throw new ArgumentOutOfRangeException("localOffset");
 			if (length < -1) throw new ArgumentOutOfRangeException("length");
 
-			object[] parameters = new object[3] { localPath, remotePath, localOffset};
+			object[] parameters = new object[4] { localPath, remotePath, localOffset, length};
 			return BeginAsync(callback, state, FtpMethod.AppendFile, parameters);
 		}
 
@@ -2706,8 +2706,11 @@ namespace Rebex.Net
 					{
 						if (info.Response.Group == FtpResponse.GroupPreliminary) 
 						{
+							// STOU names the stored file in its preliminary reply ("150 FILE: name"), so that reply is the one kept
+							FtpResponse preliminary = (command == "STOU") ? info.Response.Clone() : null;
 							info.Response = null;
 							info.Response = ReadResponse(FtpResponse.CodeComplete);
+							if (preliminary != null) info.Response = preliminary;
 						}
 						while (true) 
 						{
