@@ -4,8 +4,9 @@ on this machine. It hands on to Debian's python3-pyftpdlib and behaves as a Wind
 '\\' separates path parts (so "CWD \\" goes to the root), LIST and NLST match wildcards in their
 last path part, and ASCII mode rewrites no line ends (so SIZE and REST work in it too).
 
-usage: ftpserver.py PORT USER PASSWORD ROOT [--anonymous]
-Listens on 127.0.0.1; --anonymous also lets "anonymous" log in, with full rights on ROOT.
+usage: ftpserver.py PORT USER PASSWORD ROOT [--anonymous] [--passive FIRST-LAST]
+Listens on 127.0.0.1; --anonymous also lets "anonymous" log in, with full rights on ROOT;
+--passive takes the passive data ports from that range, as a Windows host's data port range.
 """
 import fnmatch
 import glob
@@ -66,6 +67,9 @@ def main():
     if '--anonymous' in sys.argv[5:]:
         authorizer.add_anonymous(root, perm='elradfmwMT')
     WindowsHandler.authorizer = authorizer
+    if '--passive' in sys.argv[5:]:
+        first, last = sys.argv[sys.argv.index('--passive') + 1].split('-')
+        WindowsHandler.passive_ports = range(int(first), int(last) + 1)
     FTPServer(('127.0.0.1', int(port)), WindowsHandler).serve_forever()
 
 
