@@ -263,11 +263,14 @@ namespace Rebex.Net
 			if(e != null)
 			{
 				// Every failure surfaces as WebException. An FtpException supplies its own
-				// mapping; anything else is reported as RequestCanceled.
+				// mapping, a WebException goes as it is; anything else is reported as
+				// RequestCanceled.
 				if(e is System.Threading.ThreadAbortException)
 					throw new WebException(Messages.GetString(typeof(FtpStrings), "OperationAborted"), e, WebExceptionStatus.RequestCanceled, null);
 				if(e is FtpException)
 					throw ((FtpException)e).ToWebException();
+				if(e is WebException)
+					throw e;
 
 				throw new WebException(Messages.GetString("AsyncCallException"), e, WebExceptionStatus.RequestCanceled, null);
 			}
@@ -302,6 +305,9 @@ namespace Rebex.Net
 					throw new WebException(Messages.GetString(typeof(FtpStrings), "OperationAborted"), e, WebExceptionStatus.RequestCanceled, null);
 				if(e is FtpException)
 					throw ((FtpException)e).ToWebException();
+				// The worker's Get* call already gives its failures as WebException.
+				if(e is WebException)
+					throw e;
 
 				throw new WebException(Messages.GetString("AsyncCallException"), e, WebExceptionStatus.RequestCanceled, null);
 			}
