@@ -28,6 +28,17 @@ static class FtpServer
 	}
 
 	/// <summary>
+	/// Empties the server's root, for the tests that work in it.
+	/// </summary>
+	public static void ClearRoot()
+	{
+		foreach (string folder in Directory.GetDirectories(Root))
+			Directory.Delete(folder, true);
+		foreach (string file in Directory.GetFiles(Root))
+			File.Delete(file);
+	}
+
+	/// <summary>
 	/// A logged-in Ftp in that folder of the server.
 	/// </summary>
 	public static Ftp Login(string folder)

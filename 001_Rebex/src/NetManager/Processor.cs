@@ -71,6 +71,7 @@ namespace NetManager {
             FtpPwd = ftppwd;
             _ftp = new Ftp();
             _ftp.StateChanged += new FtpStateChangedEventHandler(StateChanged);
+            _ftp.TransferProgress += new FtpTransferProgressEventHandler(TransferProgressProxy);
             try {
                 _ftp.Connect(ftpip, ftpport);
             }
@@ -450,7 +451,7 @@ namespace NetManager {
                 //send files list;
                 Write(files.Count.ToString());
                 foreach (var f in files) {
-                    string[] xx = f.DirectoryName.Split('\\');
+                    string[] xx = f.DirectoryName.Split('\\', '/');
                     Write(xx[xx.Length - 1] + "\\" + f.Name + "|" + f.LastWriteTime.ToString() + "|" + f.Length.ToString());
                 }
                 //receive need list
@@ -677,7 +678,7 @@ namespace NetManager {
             string[] sss;
             string sDir, sFile;
             foreach (string x in uploadfiles) {
-                sss = x.Split('\\');
+                sss = x.Split('\\', '/');
                 sDir = sss[sss.Length - 2];
                 try {
                     if (!_ftp.DirectoryExists(sDir)) {
@@ -816,7 +817,7 @@ namespace NetManager {
                 }
                 List<int> removelist = new List<int>();
                 foreach (MyFileInfo mfi in oldfiles) {
-                    string[] xx = mfi.path.Split('\\');
+                    string[] xx = mfi.path.Split('\\', '/');
                     string f = xx[xx.Length - 2] + "\\" + xx[xx.Length - 1];
                     if (!mediafilesname.Contains(f))
                         removelist.Add(oldfiles.IndexOf(mfi));
