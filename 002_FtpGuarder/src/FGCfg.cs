@@ -1,3 +1,6 @@
+using System.IO;
+using System.Xml.Serialization;
+
 namespace FtpGuarder
 {
     /// <summary>
@@ -29,5 +32,30 @@ namespace FtpGuarder
         public bool bJhStatus = false;
         public int nJhStatus = 5;
         public bool bAutoRun = false;
+
+        private static XmlSerializer XML_CFG = new XmlSerializer(typeof(FGCfg));
+
+        /// <summary>
+        /// Reads the settings file; with no file there, the defaults.
+        /// </summary>
+        public static FGCfg Load(string fileName)
+        {
+            if (!File.Exists(fileName))
+            {
+                return new FGCfg();
+            }
+            using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+            {
+                return (FGCfg)XML_CFG.Deserialize(fs);
+            }
+        }
+
+        public void Save(string fileName)
+        {
+            using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+            {
+                XML_CFG.Serialize(fs, this);
+            }
+        }
     }
 }
