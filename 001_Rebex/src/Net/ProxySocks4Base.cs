@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -7,20 +6,12 @@ using System.Text;
 namespace Rebex.Net
 {
 	/// <summary>
-	/// Connects through a SOCKS 4 or 4a proxy (CONNECT), and listens and accepts through its BIND
-	/// request. Socks4 needs an address and resolves names here; Socks4a sends the name for the
-	/// proxy to resolve.
+	/// The SOCKS 4 and 4a requests. Socks4 needs an address and resolves names here; Socks4a sends
+	/// the name for the proxy to resolve.
 	/// </summary>
-	internal class ProxySocks4Base : ProxyBase
+	internal class ProxySocks4Base : ProxySocksBase
 	{
 		private bool _socks4a;
-
-		/// <summary>
-		/// The server this socket was connected to. A BIND names the control connection's server
-		/// as the peer expected to connect.
-		/// </summary>
-		private string _serverName;
-		private int _serverPort;
 
 		public ProxySocks4Base(Socket socket, bool socks4a)
 			: base(socket)
@@ -28,34 +19,7 @@ namespace Rebex.Net
 			_socks4a = socks4a;
 		}
 
-		public override IAsyncResult BeginAccept(AsyncCallback callback, object state)
-		{
-			// The proxy's second reply to the BIND tells that the server has connected.
-			return Run("Accept", callback, state, ReadReply);
-		}
-
-		public override IAsyncResult BeginConnect(IPEndPoint endPoint, AsyncCallback callback, object state)
-		{
-			return BeginConnect(endPoint.Address.ToString(), endPoint.Port, callback, state);
-		}
-
-		public override IAsyncResult BeginConnect(string serverName, int serverPort, AsyncCallback callback, object state)
-		{
-			_serverName = serverName;
-			_serverPort = serverPort;
-			return Run("Connect", callback, state, delegate { return Request(1, serverName, serverPort); });
-		}
-
-		public override IAsyncResult BeginListen(ProxyBase controlSocket, AsyncCallback callback, object state)
-		{
-			ProxySocks4Base control = (ProxySocks4Base)controlSocket;
-			return Run("Listen", callback, state, delegate { return Request(2, control._serverName, control._serverPort); });
-		}
-
-		/// <summary>
-		/// Sends the request (1 = CONNECT, 2 = BIND) and reads the reply.
-		/// </summary>
-		private IPEndPoint Request(byte command, string serverName, int serverPort)
+		protected override IPEndPoint Request(byte command, string serverName, int serverPort)
 		{
 			IPEndPoint endPoint = ProxySocket.ToEndPoint(serverName, serverPort);
 			byte[] address;
@@ -92,7 +56,7 @@ namespace Rebex.Net
 		/// <summary>
 		/// Reads a reply: VN 0, CD (90 = granted), DSTPORT, DSTIP.
 		/// </summary>
-		private IPEndPoint ReadReply()
+		protected override IPEndPoint ReadReply()
 		{
 			byte[] reply = Receive(8);
 			if (reply[1] != 90)

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -7,10 +6,10 @@ using System.Text;
 namespace Rebex.Net
 {
 	/// <summary>
-	/// Connects through a SOCKS 5 proxy (CONNECT), and listens and accepts through its BIND
-	/// request; with no authentication, or with user name and password when a user name is set.
+	/// The SOCKS 5 requests, with no authentication, or with user name and password when a user
+	/// name is set.
 	/// </summary>
-	internal class ProxySocks5 : ProxyBase
+	internal class ProxySocks5 : ProxySocksBase
 	{
 		/// <summary>
 		/// Texts of the reply codes 1 to 8; higher codes are unknown errors.
@@ -25,40 +24,9 @@ namespace Rebex.Net
 			"Socks5CommandNotSupported",
 			"Socks5AddressTypeNotSupported" };
 
-		/// <summary>
-		/// The server this socket was connected to. A BIND names the control connection's server
-		/// as the peer expected to connect.
-		/// </summary>
-		private string _serverName;
-		private int _serverPort;
-
 		public ProxySocks5(Socket socket)
 			: base(socket)
 		{
-		}
-
-		public override IAsyncResult BeginAccept(AsyncCallback callback, object state)
-		{
-			// The proxy's second reply to the BIND tells that the server has connected.
-			return Run("Accept", callback, state, ReadReply);
-		}
-
-		public override IAsyncResult BeginConnect(IPEndPoint endPoint, AsyncCallback callback, object state)
-		{
-			return BeginConnect(endPoint.Address.ToString(), endPoint.Port, callback, state);
-		}
-
-		public override IAsyncResult BeginConnect(string serverName, int serverPort, AsyncCallback callback, object state)
-		{
-			_serverName = serverName;
-			_serverPort = serverPort;
-			return Run("Connect", callback, state, delegate { return Request(1, serverName, serverPort); });
-		}
-
-		public override IAsyncResult BeginListen(ProxyBase controlSocket, AsyncCallback callback, object state)
-		{
-			ProxySocks5 control = (ProxySocks5)controlSocket;
-			return Run("Listen", callback, state, delegate { return Request(2, control._serverName, control._serverPort); });
 		}
 
 		private static ProxySocketException Fail(string key, ProxySocketExceptionStatus status)
@@ -77,10 +45,9 @@ namespace Rebex.Net
 		}
 
 		/// <summary>
-		/// Agrees on the method, logs in where asked, sends the request (1 = CONNECT, 2 = BIND)
-		/// and reads the reply.
+		/// Agrees on the method and logs in where asked before the request.
 		/// </summary>
-		private IPEndPoint Request(byte command, string serverName, int serverPort)
+		protected override IPEndPoint Request(byte command, string serverName, int serverPort)
 		{
 			ConnectToProxy();
 
@@ -133,7 +100,7 @@ namespace Rebex.Net
 		/// <summary>
 		/// Reads a reply: VER 5, REP (0 = succeeded), RSV, ATYP, BND.ADDR, BND.PORT.
 		/// </summary>
-		private IPEndPoint ReadReply()
+		protected override IPEndPoint ReadReply()
 		{
 			byte[] reply = Receive(4);
 			if (reply[0] != 5)
