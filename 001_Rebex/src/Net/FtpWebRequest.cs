@@ -305,7 +305,6 @@ namespace Rebex.Net
 					throw new WebException(Messages.GetString(typeof(FtpStrings), "OperationAborted"), e, WebExceptionStatus.RequestCanceled, null);
 				if(e is FtpException)
 					throw ((FtpException)e).ToWebException();
-				// The worker's Get* call already gives its failures as WebException.
 				if(e is WebException)
 					throw e;
 
