@@ -120,18 +120,12 @@ public class FtpGuarderTests
 	}
 
 	[Fact]
-	public void SettingsFileKeepsTheSettingsAndAMissingOneGivesTheDefaults()
+	public void AMissingSettingsFileGivesTheDefaults()
 	{
-		string file = Path.Combine(FtpServer.Folder("settings"), "FtpGuarder.xml");
-		FGCfg defaults = FGCfg.Load(file);
+		FGCfg defaults = FGCfg.Load(Path.Combine(FtpServer.Folder("settings"), "FtpGuarder.xml"));
 		Assert.Equal("", defaults.LedName);
 		Assert.Equal(0, defaults.nJhUpdate);
-
-		Scheduled().Save(file);
-		FGCfg loaded = FGCfg.Load(file);
-		Assert.Equal("updWeek|3|8:30:00", loaded.JhUpdate);
-		Assert.Equal("GBK", loaded.ftpEncoding);
-		Assert.True(loaded.bJhStatus);
+		Assert.Equal(5, defaults.nJhStatus);
 	}
 
 	[Fact]

@@ -40,7 +40,7 @@ namespace Rebex
 		/// </summary>
 		public static string GetString(string key, params object[] args)
 		{
-			return Format((string)_texts[key], key, args);
+			return Format((string)_texts[key], args);
 		}
 
 		/// <summary>
@@ -50,16 +50,11 @@ namespace Rebex
 		public static string GetString(Type stringsClass, string key, params object[] args)
 		{
 			FieldInfo field = stringsClass.GetField(key, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-			return Format(field == null ? null : (string)field.GetValue(null), key, args);
+			return Format((string)field.GetValue(null), args);
 		}
 
-		/// <summary>
-		/// An unknown key gives the key itself.
-		/// </summary>
-		private static string Format(string text, string key, object[] args)
+		private static string Format(string text, object[] args)
 		{
-			if (text == null)
-				return key;
 			if (args == null || args.Length == 0)
 				return text;
 			return String.Format(CultureInfo.InvariantCulture, text, args);
