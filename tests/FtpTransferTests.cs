@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Rebex.Net;
 using Xunit;
@@ -69,17 +70,8 @@ public class FtpTransferTests
 		{
 			ftp.GetFiles("*.lsp", local);
 		}
-		Assert.Equal(new[] { "one.lsp", "two.lsp" }, SortedNames(local));
+		Assert.Equal(new[] { "one.lsp", "two.lsp" }, Directory.GetFiles(local).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
 		Assert.Equal("22", File.ReadAllText(Path.Combine(local, "two.lsp")));
-	}
-
-	static string[] SortedNames(string folder)
-	{
-		string[] names = Directory.GetFiles(folder);
-		for (int i = 0; i < names.Length; i++)
-			names[i] = Path.GetFileName(names[i]);
-		System.Array.Sort(names);
-		return names;
 	}
 
 	[Fact]
