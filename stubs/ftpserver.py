@@ -2,7 +2,8 @@
 """Stand-in for the Windows FTP server the code is written against, for the tests and tries
 on this machine. It hands on to Debian's python3-pyftpdlib and behaves as a Windows host does:
 '\\' separates path parts (so "CWD \\" goes to the root), LIST and NLST match wildcards in their
-last path part, and ASCII mode rewrites no line ends (so SIZE and REST work in it too).
+last path part, ASCII mode rewrites no line ends (so SIZE and REST work in it too), and a data
+connection that sends and ends before its transfer command is read is kept for that command.
 
 usage: ftpserver.py PORT USER PASSWORD ROOT [--anonymous] [--passive FIRST-LAST]
 Listens on 127.0.0.1; --anonymous also lets "anonymous" log in, with full rights on ROOT;
@@ -15,7 +16,7 @@ import sys
 
 from pyftpdlib.authorizers import DummyAuthorizer
 from pyftpdlib.filesystems import AbstractedFS
-from pyftpdlib.handlers import BufferedIteratorProducer, FTPHandler
+from pyftpdlib.handlers import BufferedIteratorProducer, DTPHandler, FTPHandler
 from pyftpdlib.servers import FTPServer
 
 
@@ -24,8 +25,19 @@ class WindowsFS(AbstractedFS):
         return AbstractedFS.ftpnorm(self, ftppath.replace('\\', '/'))
 
 
+class WindowsDTPHandler(DTPHandler):
+    def readable(self):
+        # pyftpdlib closes a data connection that is readable before its transfer command; this
+        # one stops watching it until the command turns receiving on.
+        if not self.receive and not self._initialized:
+            self.modify_ioloop_events(0)
+            return False
+        return DTPHandler.readable(self)
+
+
 class WindowsHandler(FTPHandler):
     abstracted_fs = WindowsFS
+    dtp_handler = WindowsDTPHandler
 
     # Every transfer type moves the bytes as they are.
     @property

@@ -20,10 +20,10 @@ public class FtpProxyTests
 	}
 
 	/// <summary>
-	/// Logs in through the proxy, lists and downloads a file; checks that the control connection
-	/// went to the proxy.
+	/// Logs in through the proxy, lists, downloads and uploads a file; checks that the control
+	/// connection went to the proxy.
 	/// </summary>
-	static void ListAndDownload(FtpProxy proxy, bool passive, string serverName)
+	static void ListDownloadAndUpload(FtpProxy proxy, bool passive, string serverName)
 	{
 		string folder = FtpServer.Folder("proxied");
 		byte[] data = Encoding.ASCII.GetBytes("came through the proxy");
@@ -43,6 +43,10 @@ public class FtpProxyTests
 			MemoryStream copy = new MemoryStream();
 			ftp.GetFile("through.txt", copy);
 			Assert.Equal(data, copy.ToArray());
+
+			byte[] sent = Encoding.ASCII.GetBytes("went through the proxy");
+			Assert.Equal(sent.Length, ftp.PutFile(new MemoryStream(sent), "sent.txt"));
+			Assert.Equal(sent, File.ReadAllBytes(Path.Combine(folder, "sent.txt")));
 			ftp.Disconnect();
 		}
 	}
@@ -51,22 +55,22 @@ public class FtpProxyTests
 	public void Socks4CarriesPassiveAndActiveTransfers()
 	{
 		FtpProxy proxy = new FtpProxy(FtpProxyType.Socks4, "127.0.0.1", Port("SOCKS_PORT"));
-		ListAndDownload(proxy, true, Host);
-		ListAndDownload(proxy, false, Host);
+		ListDownloadAndUpload(proxy, true, Host);
+		ListDownloadAndUpload(proxy, false, Host);
 	}
 
 	[Fact]
 	public void Socks4aLetsTheProxyResolveTheName()
 	{
-		ListAndDownload(new FtpProxy(FtpProxyType.Socks4a, "127.0.0.1", Port("SOCKS4A_PORT")), true, Host);
+		ListDownloadAndUpload(new FtpProxy(FtpProxyType.Socks4a, "127.0.0.1", Port("SOCKS4A_PORT")), true, Host);
 	}
 
 	[Fact]
 	public void Socks5CarriesPassiveAndActiveTransfers()
 	{
 		FtpProxy proxy = new FtpProxy(FtpProxyType.Socks5, "127.0.0.1", Port("SOCKS_PORT"));
-		ListAndDownload(proxy, true, Host);
-		ListAndDownload(proxy, false, Host);
+		ListDownloadAndUpload(proxy, true, Host);
+		ListDownloadAndUpload(proxy, false, Host);
 	}
 
 	[Fact]
@@ -74,8 +78,8 @@ public class FtpProxyTests
 	{
 		NetworkCredential user = new NetworkCredential(Environment.GetEnvironmentVariable("SOCKS_USER"), Environment.GetEnvironmentVariable("SOCKS_PASSWORD"));
 		FtpProxy proxy = new FtpProxy(FtpProxyType.Socks5, "127.0.0.1", Port("SOCKS_PORT"), user);
-		ListAndDownload(proxy, true, Host);
-		ListAndDownload(proxy, false, Host);
+		ListDownloadAndUpload(proxy, true, Host);
+		ListDownloadAndUpload(proxy, false, Host);
 	}
 
 	[Fact]
@@ -96,20 +100,20 @@ public class FtpProxyTests
 	[Fact]
 	public void HttpConnectTunnelsEvenWhenActiveIsAsked()
 	{
-		ListAndDownload(new FtpProxy(FtpProxyType.HttpConnect, "127.0.0.1", Port("HTTP_PROXY_PORT")), false, Host);
+		ListDownloadAndUpload(new FtpProxy(FtpProxyType.HttpConnect, "127.0.0.1", Port("HTTP_PROXY_PORT")), false, Host);
 	}
 
 	[Fact]
 	public void FtpUserNamesTheServerInTheUserName()
 	{
-		ListAndDownload(new FtpProxy(FtpProxyType.FtpUser, "127.0.0.1", Port("FTP_USER_PROXY_PORT")), true, Host);
+		ListDownloadAndUpload(new FtpProxy(FtpProxyType.FtpUser, "127.0.0.1", Port("FTP_USER_PROXY_PORT")), true, Host);
 	}
 
 	[Fact]
 	public void FtpSiteAndFtpOpenNameTheServerInTheirCommand()
 	{
-		ListAndDownload(new FtpProxy(FtpProxyType.FtpSite, "127.0.0.1", Port("FTP_RELAY_PORT")), true, Host);
-		ListAndDownload(new FtpProxy(FtpProxyType.FtpOpen, "127.0.0.1", Port("FTP_RELAY_PORT")), true, Host);
+		ListDownloadAndUpload(new FtpProxy(FtpProxyType.FtpSite, "127.0.0.1", Port("FTP_RELAY_PORT")), true, Host);
+		ListDownloadAndUpload(new FtpProxy(FtpProxyType.FtpOpen, "127.0.0.1", Port("FTP_RELAY_PORT")), true, Host);
 	}
 
 	[Fact]
