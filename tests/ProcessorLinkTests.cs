@@ -100,6 +100,13 @@ public class ProcessorLinkTests : IDisposable
 			Assert.Equal("picture KEPT.jpg", File.ReadAllText(clientRoot + "ImageFileItem/grp_kept.jpg"));
 			Assert.Equal(server.uSumSendBytes, server.uSendedBytes);
 
+			// A sent file can be changed at once, and the program sent again brings the change.
+			File.WriteAllText(serverRoot + "ImageFileItem/grp_pic.jpg", "picture PIC.jpg, changed");
+			client.Played = null;
+			server.SendLSP("show.lsp");
+			WaitFor(() => client.Played == "show.lsp");
+			Assert.Equal("picture PIC.jpg, changed", File.ReadAllText(clientRoot + "ImageFileItem/grp_pic.jpg"));
+
 			server.Write("pause");
 			server.Write("stop");
 			WaitFor(() => client.Paused == 1 && client.Stopped == 1);

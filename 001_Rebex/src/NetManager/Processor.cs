@@ -224,6 +224,7 @@ namespace NetManager {
                 ll -= bs.Length;
                 uSendedBytes += (ulong)bs.Length;
             }
+            fs.Close();
         }
         public void SendFile(string name) {
             FileInfo fi = new FileInfo(root + name);
@@ -451,6 +452,7 @@ namespace NetManager {
                 //send files list;
                 Write(files.Count.ToString());
                 foreach (var f in files) {
+                    f.Refresh();
                     string[] xx = f.DirectoryName.Split('\\', '/');
                     Write(xx[xx.Length - 1] + "\\" + f.Name + "|" + f.LastWriteTime.ToString() + "|" + f.Length.ToString());
                 }
