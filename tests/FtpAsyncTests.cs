@@ -82,6 +82,8 @@ public class FtpAsyncTests
 		using (Ftp ftp = FtpServer.Login("abort"))
 		{
 			ftp.SetTransferType(FtpTransferType.Binary);
+			// An Abort with nothing running leaves nothing behind for the transfer that follows.
+			ftp.Abort();
 			SlowStream slow = new SlowStream();
 			IAsyncResult ar = ftp.BeginGetFile("huge.bin", slow, null, null);
 			while (slow.Length == 0)

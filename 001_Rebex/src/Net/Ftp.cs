@@ -127,11 +127,11 @@ namespace Rebex.Net
 				// no recursive aborting please
 				if (_sync._aborting) return;
 
-				// tell everyone we are aborting
-				_sync._aborting = true;
-
 				// no async request can just leave
 				if (_asyncThread == null) return;
+
+				// tell everyone we are aborting
+				_sync._aborting = true;
 
 				// tell async thread to abort himself
 				_sync._abort = true;
