@@ -128,6 +128,9 @@ public class FtpProxyTests
 			Assert.Equal(FtpServer.Port, ((IPEndPoint)ftp.RemoteEndPoint).Port);
 		}
 
+		// A new proxy gives its own address for a host not on the list.
+		Assert.Equal(new Uri("socks5://127.0.0.1:1"), new FtpProxy(FtpProxyType.Socks5, "127.0.0.1", 1).GetProxy(new Uri("ftp://" + Host + "/")));
+
 		dead.BypassList = new string[0];
 		using (Ftp ftp = new Ftp())
 		{

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Rebex.Net;
 using Xunit;
 
@@ -58,6 +60,57 @@ public class FtpSessionTests
 		}
 	}
 
+	/// <summary>
+	/// A server for one control connection that greets, answers REIN with a preliminary and then
+	/// a final reply, and NOOP only after half a second; gives its port.
+	/// </summary>
+	static int SlowServer()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		Thread thread = new Thread(delegate()
+		{
+			using (TcpClient client = listener.AcceptTcpClient())
+			{
+				listener.Stop();
+				StreamReader reader = new StreamReader(client.GetStream());
+				StreamWriter writer = new StreamWriter(client.GetStream());
+				writer.AutoFlush = true;
+				writer.Write("220 ready\r\n");
+				for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+				{
+					if (line == "REIN")
+						writer.Write("120 soon\r\n220 ready\r\n");
+					if (line == "NOOP")
+					{
+						Thread.Sleep(500);
+						writer.Write("200 late\r\n");
+					}
+				}
+			}
+		});
+		thread.IsBackground = true;
+		thread.Start();
+		return ((IPEndPoint)listener.LocalEndpoint).Port;
+	}
+
+	[Fact]
+	public void ReinitializeWaitsForTheFinalReplyAndFlushReadsAReplyThatCameLate()
+	{
+		using (Ftp ftp = new Ftp())
+		{
+			ftp.Connect("127.0.0.1", SlowServer());
+			ftp.Reinitialize();
+			Assert.Equal(FtpState.Ready, ftp.State);
+
+			// The reply comes after the first Flush gave up; the next one reads it.
+			ftp.SendCommand("NOOP");
+			Assert.Null(ftp.Flush(100));
+			Thread.Sleep(1000);
+			Assert.Equal(200, ftp.Flush(1000).Code);
+		}
+	}
+
 	[Fact]
 	public void RefusedCommandThrowsWithTheServersReplyAndTheSessionGoesOn()
 	{
@@ -107,6 +160,7 @@ public class FtpSessionTests
 			Assert.Throws<ArgumentNullException>("remotePath", () => ftp.DeleteFile(null));
 			Assert.Throws<ArgumentException>("remotePath", () => ftp.ChangeDirectory(""));
 			Assert.Throws<ArgumentException>("remotePath", () => ftp.GetFileLength("a\0b"));
+			Assert.Throws<ArgumentException>("remotePath", () => ftp.DeleteFile("old.txt\r\nnew.txt"));
 			Assert.Throws<ArgumentNullException>("sourceStream", () => ftp.PutUniqueFile((System.IO.Stream)null));
 			Assert.Throws<ArgumentOutOfRangeException>("remoteOffset", () => ftp.GetFile("a", new System.IO.MemoryStream(), -1));
 			Assert.Throws<ArgumentOutOfRangeException>("serverPort", () => ftp.Connect("127.0.0.1", 0));

@@ -72,6 +72,15 @@ public class FtpTransferTests
 		}
 		Assert.Equal(new[] { "one.lsp", "two.lsp" }, Directory.GetFiles(local).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
 		Assert.Equal("22", File.ReadAllText(Path.Combine(local, "two.lsp")));
+
+		// A folder other than the current one.
+		string all = FtpServer.Folder("many-all");
+		using (Ftp ftp = FtpServer.Login(""))
+		{
+			ftp.GetFiles("many", all);
+		}
+		Assert.Equal(new[] { "one.lsp", "other.txt", "two.lsp" }, Directory.GetFiles(all).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+		Assert.Equal("22", File.ReadAllText(Path.Combine(all, "two.lsp")));
 	}
 
 	[Fact]

@@ -117,6 +117,8 @@ public class ProcessorFtpTests : IDisposable
 
 		Processor.SetRoot(Local("fetch"), false);
 		Processor fetcher = Connect();
+		// Fetching needs no progress handler.
+		fetcher.OnTransfer = null;
 		Assert.EndsWith("grp_sub_ALL.lsp", fetcher.FtpGetLsp("grp_sub_led2"));
 		Assert.Equal("", fetcher.FtpGetLsp("grp_other_led3"));
 
@@ -127,6 +129,26 @@ public class ProcessorFtpTests : IDisposable
 		Assert.False(File.Exists(Served("grp_sub_ALL.lsp")));
 		Processor.SetRoot(Local("fetch"), false);
 		Assert.EndsWith("grp_ALL.lsp", fetcher.FtpGetLsp("grp_other_led3"));
+	}
+
+	[Fact]
+	public void AFailedUploadPublishesNothingAndTheNextPublishSendsItAgain()
+	{
+		Import(Local("publish"), "pic.jpg");
+		Processor publisher = Connect();
+		// The server refuses to store the picture while a folder has its name.
+		Directory.CreateDirectory(Served("ImageFileItem/grp_pic.jpg"));
+		publisher.FtpSendLSP("show.lsp", new List<string> { "grp_sub_led1" });
+		Assert.Contains(_progress, p => p.EndsWith("失败。"));
+		// Neither the program nor the list of sent media went up, in any folder.
+		Assert.Empty(Directory.GetFiles(FtpServer.Root, "grp_*.l??", SearchOption.AllDirectories));
+		Assert.False(publisher.bUsed);
+
+		Directory.Delete(Served("ImageFileItem/grp_pic.jpg"));
+		publisher.FtpSendLSP("show.lsp", new List<string> { "grp_sub_led1" });
+		Assert.Equal("picture pic.jpg", File.ReadAllText(Served("ImageFileItem/grp_pic.jpg")));
+		Assert.True(File.Exists(Served("grp_sub_led1.lsp")));
+		Assert.False(publisher.bUsed);
 	}
 
 	[Fact]

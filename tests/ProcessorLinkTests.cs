@@ -159,6 +159,7 @@ public class ProcessorLinkTests : IDisposable
 
 			AggregateException e = Assert.Throws<AggregateException>(() => send.Wait(10000));
 			Assert.IsType<IOException>(e.InnerException);
+			Assert.False(server.bUsed);
 		}
 	}
 }

@@ -21,6 +21,7 @@ namespace Rebex.Net
 		static internal readonly char[] InvalidPathChars = new char[]{
 				'\0',
 				'\b',
+				'\r', '\n',
 				(char) 0x10, (char) 0x11, (char) 0x12, (char) 0x14, (char) 0x15, (char) 0x16, (char) 0x17, (char) 0x18, (char) 0x19 };
 
 		private Encoding _encoding;
@@ -1668,6 +1669,7 @@ namespace Rebex.Net
 							if (!socket.Socket.Poll(1000, SelectMode.SelectRead)) return null;
 							break;
 						}
+						SetState(FtpState.Reading);
 						goto case FtpState.Reading;
 					case FtpState.Sending :
 						SetState(FtpState.Reading);
@@ -1841,15 +1843,19 @@ namespace Rebex.Net
 		}
 
 		/// <summary>
-		/// Copies all files from a current remote directory to a specified local directory.
+		/// Copies all files from a remote directory to a specified local directory.
 		/// </summary>
-		/// <param name="remotePath">A remote FTP path to copy from. If omited all files from current directory will be copied.</param>
+		/// <param name="remotePath">A remote FTP path to copy from: a directory, or a mask such as "dir/*.lsp". If omited all files from current directory will be copied.</param>
 		/// <param name="localPath">The path to the directory in the local file system.</param>
 		/// <seealso cref="Ftp.Disconnect">Closes the FTP connection.</seealso>
 		public void GetFiles(string remotePath, string localPath) {
 			string baseFull = System.IO.Path.GetFullPath(localPath + @"\");
 			if (!baseFull.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
 				baseFull += System.IO.Path.DirectorySeparatorChar;
+			// Listed names are bare: they are fetched from the mask's directory, or from the directory named
+			string remoteDir = "";
+			if (remotePath != null && remotePath.Length > 0)
+				remoteDir = (remotePath.IndexOfAny(new char[] { '*', '?' }) >= 0) ? remotePath.Substring(0, remotePath.LastIndexOfAny(new char[] { '/', '\\' }) + 1) : remotePath.TrimEnd('/', '\\') + "/";
 			IEnumerator Iter = GetList(remotePath).GetEnumerator();
 			while (Iter.MoveNext()) {
 				FtpItem Current = (FtpItem)Iter.Current;
@@ -1857,7 +1863,7 @@ namespace Rebex.Net
 				string targetFull = System.IO.Path.GetFullPath(target);
 				if (targetFull.Length <= baseFull.Length || !targetFull.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase))
 					continue;
-				GetFile(Current.Name, target);
+				GetFile(remoteDir + Current.Name, target);
 			}
 		}
 
@@ -3189,7 +3195,7 @@ namespace Rebex.Net
 				if (value < -1) throw new ArgumentOutOfRangeException("value");
                 if (value < 1) value = -1;
                 else if (value < 1000) 
-					value = 6000;
+					value = 1000;
 				Lock();
 				_timeout = value;
 				Unlock();

@@ -25,6 +25,8 @@ namespace Rebex.Net
 		private byte[] _array;
 		private string _buffer;
 		private string _codeText;
+		private Decoder _decoder;
+		private Encoding _decoderEncoding;
 		private Ftp _ftp;
 		private int _lastPoll;
 		private int _offset;
@@ -267,9 +269,16 @@ namespace Rebex.Net
 						throw new FtpException(Messages.GetString(typeof(FtpStrings), "ConnectionClosed"), FtpExceptionStatus.ConnectionClosed);
 				}
 
-				// load whatever is available and add it to the buffer
+				// load whatever is available and add it to the buffer; the decoder keeps a character
+				// split between two receives until its last bytes come
+				if (_decoderEncoding != _ftp.Encoding)
+				{
+					_decoderEncoding = _ftp.Encoding;
+					_decoder = _decoderEncoding.GetDecoder();
+				}
 				available = _socket.Receive(_array);
-				_buffer += _ftp.Encoding.GetString(_array, 0, available);
+				char[] chars = new char[_decoder.GetCharCount(_array, 0, available)];
+				_buffer += new string(chars, 0, _decoder.GetChars(_array, 0, available, chars, 0));
 			} while (_buffer.Length <= MaxResponseLength);
 
 			throw new FtpException(Messages.GetString(typeof(FtpStrings), "ReplyTooLong"), FtpExceptionStatus.ServerProtocolViolation);

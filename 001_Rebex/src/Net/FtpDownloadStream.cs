@@ -57,7 +57,8 @@ namespace Rebex.Net
 			ResetTimeout();
 
 			// Waits for the Finish callback so the session is idle before it is disconnected. The
-			// wait is bounded only when _timeout is positive.
+			// wait is bounded only when _timeout is positive; past it, a session this stream owns is
+			// released before the timeout is thrown.
 			while (true)
 			{
 				lock (_sync)
@@ -67,7 +68,11 @@ namespace Rebex.Net
 				}
 
 				if (_timeout > 0 && Environment.TickCount - _timerStart > _timeout)
+				{
+					if (_disconnectOnClose)
+						_ftp.Dispose();
 					throw new FtpException(Messages.GetString(typeof(FtpStrings), "Timeout"), FtpExceptionStatus.Timeout);
+				}
 
 				Thread.Sleep(1);
 			}

@@ -231,8 +231,8 @@ namespace Rebex.Net
 				throw new ArgumentNullException("destination");
 
 			// A bypassed destination comes back unchanged; otherwise the result is the address
-			// built by SetAddress.
-			if (_proxy.IsBypassed(destination))
+			// built by SetAddress. IsBypassed builds it first, so the check sees the current values.
+			if (IsBypassed(destination))
 				return destination;
 			else
 			{

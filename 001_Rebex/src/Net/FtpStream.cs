@@ -72,7 +72,8 @@ namespace Rebex.Net
 
 			// assign handler
 			_eventHandler = new FtpTransferProgressEventHandler(TransferProgress);
-			// The handler removes itself in TransferProgress on the first non-None state.
+			// The handler removes itself in TransferProgress on the first non-None state, or when the
+			// transfer is marked started in any other way.
 			this._ftp.TransferProgress += _eventHandler;
 			// The waits below allow Timeout plus two AbortTimeouts; 60000 and 5000 give 70000 ms.
 			// A value of zero or less turns the timeout checks off.
@@ -338,6 +339,9 @@ namespace Rebex.Net
 				{
 					_transferStarted = value;
 				}
+				// A transfer that ends before reporting a state no longer needs the handler either.
+				if (value)
+					_ftp.TransferProgress -= _eventHandler;
 			} 
 		}
 		#endregion

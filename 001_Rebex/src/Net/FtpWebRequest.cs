@@ -159,10 +159,11 @@ namespace Rebex.Net
 
 				if(_method != FtpMethod.STOR)
 					throw new ProtocolViolationException(Messages.GetString(typeof(FtpStrings), "WebRequestInvalidVerbForUpload"));
+
+				// The work runs on a thread owned by the result. EndGetRequestStream collects its
+				// outcome.
+				_asyncResult = new RebexAsyncResult(this, "GetRequestStream", callback, state);
 			}
-			// The work runs on a thread owned by the result. EndGetRequestStream collects its
-			// outcome.
-			_asyncResult = new RebexAsyncResult(this, "GetRequestStream", callback, state);
 			_asyncResult.Thread.Start();
 			return _asyncResult;			
 		}
@@ -181,8 +182,8 @@ namespace Rebex.Net
 
 				if(_method != FtpMethod.RETR)
 					throw new ProtocolViolationException(Messages.GetString(typeof(FtpStrings), "WebRequestInvalidVerbForUpload"));
+				_asyncResult = new RebexAsyncResult(this, "GetResponse", callback, state);
 			}
-			_asyncResult = new RebexAsyncResult(this, "GetResponse", callback, state);
 			_asyncResult.Thread.Start();
 			return _asyncResult;			
 		}

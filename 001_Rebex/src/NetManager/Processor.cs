@@ -108,6 +108,7 @@ namespace NetManager {
         }
         public bool Connect() {
             try {
+                if (client != null) client.Close();
                 Init(new TcpClient(host, port));
                 Login(name);
             }
@@ -252,19 +253,23 @@ namespace NetManager {
                 fs = new FileStream(path, FileMode.Create);
             }
             BinaryWriter bw = new BinaryWriter(fs);
-            while (length > 0) {
-                byte[] bs;
-                if (length > BUF_SIZE)
-                    bs = reader.ReadBytes(BUF_SIZE);
-                else
-                    bs = reader.ReadBytes(length);
-                bw.Write(bs);
-                writer.Write(length); //INT32_OK
-                writer.Flush();
-                length -= bs.Length;
+            try {
+                while (length > 0) {
+                    byte[] bs;
+                    if (length > BUF_SIZE)
+                        bs = reader.ReadBytes(BUF_SIZE);
+                    else
+                        bs = reader.ReadBytes(length);
+                    bw.Write(bs);
+                    writer.Write(length); //INT32_OK
+                    writer.Flush();
+                    length -= bs.Length;
+                }
+                bw.Flush();
             }
-            bw.Flush();
-            fs.Close();
+            finally {
+                fs.Close();
+            }
             FileInfo fi = new FileInfo(path);
             fi.LastWriteTime = dt;
         }
@@ -442,33 +447,38 @@ namespace NetManager {
         public void SendLSP(string name) {
             bUsed = true;
             uSendedBytes = 0;
-            List<string> fn = new List<string>();
-            List<FileInfo> files = lsps[name];
-            if (files != null) {
-                FileInfo fi = new FileInfo(root + name);
-                uSumSendBytes += (ulong)fi.Length;
-                Write(string.Format("lsp|{0}|{1}|{2}", name, fi.Length, fi.LastWriteTime.ToString()));
-                _SendFile(name);
-                //send files list;
-                Write(files.Count.ToString());
-                foreach (var f in files) {
-                    f.Refresh();
-                    string[] xx = f.DirectoryName.Split('\\', '/');
-                    Write(xx[xx.Length - 1] + "\\" + f.Name + "|" + f.LastWriteTime.ToString() + "|" + f.Length.ToString());
+            uSumSendBytes = 0;
+            try {
+                List<string> fn = new List<string>();
+                List<FileInfo> files = lsps[name];
+                if (files != null) {
+                    FileInfo fi = new FileInfo(root + name);
+                    uSumSendBytes += (ulong)fi.Length;
+                    Write(string.Format("lsp|{0}|{1}|{2}", name, fi.Length, fi.LastWriteTime.ToString()));
+                    _SendFile(name);
+                    //send files list;
+                    Write(files.Count.ToString());
+                    foreach (var f in files) {
+                        f.Refresh();
+                        string[] xx = f.DirectoryName.Split('\\', '/');
+                        Write(xx[xx.Length - 1] + "\\" + f.Name + "|" + f.LastWriteTime.ToString() + "|" + f.Length.ToString());
+                    }
+                    //receive need list
+                    int count = int.Parse(Read());
+                    while (count-- > 0) {
+                        string sFile = Read();
+                        uSumSendBytes += (ulong)(new FileInfo(ResolveUnderRoot(sFile)).Length);
+                        fn.Add(sFile);
+                    }
+                    foreach (string nf in fn) {
+                        SendFile(nf);
+                    }
+                    Write(string.Format("play|{0}", name));
                 }
-                //receive need list
-                int count = int.Parse(Read());
-                while (count-- > 0) {
-                    string sFile = Read();
-                    uSumSendBytes += (ulong)(new FileInfo(ResolveUnderRoot(sFile)).Length);
-                    fn.Add(sFile);
-                }
-                foreach (string nf in fn) {
-                    SendFile(nf);
-                }
-                Write(string.Format("play|{0}", name));
             }
-            bUsed = false;
+            finally {
+                bUsed = false;
+            }
         }
         private void LoadFileInfosFromFile(string fn, List<MyFileInfo> myinfolst) {
             if (!File.Exists(fn))
@@ -574,7 +584,8 @@ namespace NetManager {
                     modifytime = _ftp.GetFileDateTime(lspname);
                     if (!File.Exists(root + lspname) || File.GetLastWriteTimeUtc(root + lspname) < modifytime) {
                         nTranTotal = _ftp.GetFileLength(lspname);
-                        OnTransfer(nTranTotal, 0, "正在下载新节目文件" + lspname + "……");
+                        if (OnTransfer != null)
+                            OnTransfer(nTranTotal, 0, "正在下载新节目文件" + lspname + "……");
                         _ftp.GetFile(lspname, root + lspname);
                     }
                     else
@@ -602,7 +613,8 @@ namespace NetManager {
                     modifytime = _ftp.GetFileDateTime(sFile);
                     if (!File.Exists(root + x) || File.GetLastWriteTimeUtc(root + x) < modifytime) {
                         nTranTotal = _ftp.GetFileLength(sFile);
-                        OnTransfer(nTranTotal, 0, "正在下载播放内容文件" + sFile + "……");
+                        if (OnTransfer != null)
+                            OnTransfer(nTranTotal, 0, "正在下载播放内容文件" + sFile + "……");
                         _ftp.GetFile(sFile, root + x);
                         File.SetLastWriteTimeUtc(root + x, DateTime.Now.ToUniversalTime()); //本地向服务器注册的时间，以保证在启动之前，所有的需要文件都下载完毕。
                     }
@@ -667,6 +679,7 @@ namespace NetManager {
             catch (Exception) {
                 if (OnTransfer != null)
                     OnTransfer(nTranTotal, nTranValue, "获取文件更新列表失败。");
+                bUsed = false;
                 return;
             }
             if (bNew) {
@@ -691,7 +704,8 @@ namespace NetManager {
                 catch (Exception) {
                     if (OnTransfer != null)
                         OnTransfer(nTranTotal, nTranValue, "创建或打开目录(" + sDir + ")失败。");
-                    break;
+                    bUsed = false;
+                    return;
                 }
                 nTranTotal = new FileInfo(x).Length;
                 if (OnTransfer != null)
@@ -703,7 +717,13 @@ namespace NetManager {
                 catch (Exception) {
                     if (OnTransfer != null)
                         OnTransfer(nTranTotal, nTranValue, "发送文件 " + x + " 失败。");
-                    break;
+                    try {
+                        _ftp.ChangeDirectory("..");
+                    }
+                    catch (Exception) {
+                    }
+                    bUsed = false;
+                    return;
                 }
                 try {
                     _ftp.ChangeDirectory("..");
@@ -711,7 +731,8 @@ namespace NetManager {
                 catch (Exception) {
                     if (OnTransfer != null)
                         OnTransfer(nTranTotal, nTranValue, "返回根目录失败。");
-                    break;
+                    bUsed = false;
+                    return;
                 }
             }
             try {
@@ -752,10 +773,12 @@ namespace NetManager {
             catch {
                 if (OnTransfer != null)
                     OnTransfer(nTranTotal, nTranValue, "发送节目表文件失败。");
+                bUsed = false;
                 return;
             }
             if (OnTransfer != null)
                 OnTransfer(nTranTotal, nTranValue, "发送文件 " + name + " 完成。");
+            bUsed = false;
             return;
         }
         public void ClearFTPFiles(ref List<MyFileInfo> oldfiles) {
