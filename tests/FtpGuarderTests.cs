@@ -58,6 +58,7 @@ public class FtpGuarderTests
 
 			Find<TextBox>(form, "edtLedName").Text = "led2";
 			Find<TextBox>(form, "edtFtpPort").Text = "21";
+			Find<TextBox>(form, "edtPrgPath").Text = "D:\\programs";
 			Find<ComboBox>(form, "cbbWeek").SelectedIndex = 5;
 			Find<ComboBox>(form, "cbbClear").SelectedIndex = 2;
 			Find<ComboBox>(form, "cbbClrWeek").SelectedIndex = 1;
@@ -68,6 +69,7 @@ public class FtpGuarderTests
 
 		Assert.Equal("led2", config.LedName);
 		Assert.Equal("21", config.FtpPort);
+		Assert.Equal("D:\\programs", config.PrgPath);
 		Assert.Equal("D:\\data\\", config.LocalPath);
 		Assert.Equal("GBK", config.ftpEncoding);
 		Assert.Equal("updWeek|5|8:30:00", config.JhUpdate);

@@ -134,10 +134,10 @@ namespace FtpGuarder
                     break;
                 case 2:
                     pnlShow = pnlClrWeek;
-                    if (config.JhClear.Equals(string.Empty))
+                    if (config.JhClear.Equals(string.Empty) || !config.JhClear.StartsWith("clrWeek"))
                     {
-                        // With no stored clear schedule, the weekly clear day defaults to index 0,
-                        // Sunday.
+                        // With no stored weekly clear schedule, the weekly clear day defaults to
+                        // index 0, Sunday.
                         cbbClrWeek.SelectedIndex = 0;
                     }
                     break;
@@ -310,6 +310,7 @@ namespace FtpGuarder
             config.grpName2 = edtGrpName2.Text;
             config.LedName = edtLedName.Text;
             config.LspPath = edtLspPath.Text;
+            config.PrgPath = edtPrgPath.Text;
 
             config.FtpHost = edtFtpHost.Text;
             config.FtpPort = edtFtpPort.Text;
