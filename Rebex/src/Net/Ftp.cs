@@ -1097,7 +1097,7 @@ namespace Rebex.Net
 
 					SetState(FtpState.Reading);
 
-					FtpResponse response = ReadResponse(2);
+					FtpResponse response = ReadResponse(FtpResponse.CodeComplete);
 
 					_appendUser = "";
 					_appendPassword = "";
@@ -1109,7 +1109,7 @@ namespace Rebex.Net
 						case FtpProxyType.FtpSite:
 							// we are connected to the proxy - use the SITE command
 							WriteCommand("SITE " + serverName);
-							response = ReadResponse(2);
+							response = ReadResponse(FtpResponse.CodeComplete);
 								
 							// drop the proxy
 							_activeProxy = new FtpProxy();
@@ -1136,7 +1136,7 @@ namespace Rebex.Net
 							break;
 						case FtpProxyType.FtpOpen:
 							WriteCommand("OPEN " + serverName);
-							response = ReadResponse(2);
+							response = ReadResponse(FtpResponse.CodeComplete);
 							
 							// drop the proxy
 							_activeProxy = new FtpProxy();
@@ -2090,7 +2090,6 @@ namespace Rebex.Net
 						try 
 						{
 							response = ReadResponse(FtpResponse.CodeNone);
-							string test = response.Raw;
 							break;
 						}
 						catch(FtpException fexc)
@@ -2104,30 +2103,29 @@ namespace Rebex.Net
 				{
 					response = ReadResponse(FtpResponse.CodeNone);
 				}
-				if (response.Group == 2) 
+				if (response.Group == FtpResponse.GroupComplete) 
 				{
 					_appendUser = "";
 					_appendPassword = "";
 					return response.Raw;
 				}
-				if (response.Group != 3) throw new FtpException(response.Clone() );
+				if (response.Group != FtpResponse.GroupIntermediate) throw new FtpException(response.Clone() );
 
 				// password
 				WriteCommand("PASS " + password + _appendPassword);
 				response = ReadResponse(FtpResponse.CodeNone);
-				string raw3 = response.Raw;
-				if (response.Group == 2) 
+				if (response.Group == FtpResponse.GroupComplete) 
 				{
 					_appendUser="";
 					_appendPassword="";
-					return raw3;
+					return response.Raw;
 				}
-				if (response.Group != 3) throw new FtpException(response.Clone());
+				if (response.Group != FtpResponse.GroupIntermediate) throw new FtpException(response.Clone());
 
 				// account ~ useful really?
 				WriteCommand("ACCT unknown");
 				response = ReadResponse(FtpResponse.CodeNone);
-				if (response.Group == 2) 
+				if (response.Group == FtpResponse.GroupComplete) 
 				{
 					_appendUser="";
 					_appendPassword="";
@@ -2481,7 +2479,7 @@ namespace Rebex.Net
 			try
 			{
 				WriteCommand("RNFR " + fromPath);
-				ReadResponse(3);
+				ReadResponse(FtpResponse.GroupIntermediate);
 				WriteCommand("RNTO " + toPath);
 				ReadResponse(FtpResponse.CodeComplete);
 			}
@@ -2543,7 +2541,7 @@ namespace Rebex.Net
 			if (offset < 0) offset = 0;
 			if (_lastOffset == offset && offset == 0) return;
 			WriteCommand("REST " + offset);
-			ReadResponse(3);
+			ReadResponse(FtpResponse.GroupIntermediate);
 			_lastOffset=offset;
 		}
 
