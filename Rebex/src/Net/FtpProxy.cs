@@ -264,7 +264,6 @@ namespace Rebex.Net
 		/// </summary>
 		private void SetAddress() 
 		{
-			Uri proxyUri;
 			// With no proxy the WebProxy address is cleared rather than built.
 			if (_type == FtpProxyType.None)
 			{
@@ -298,8 +297,7 @@ namespace Rebex.Net
 					break;
 			}
 	
-			proxyUri = new Uri(scheme + "://" + _host + ":" + _port);
-			_proxy.Address = proxyUri;
+			_proxy.Address = new Uri(scheme + "://" + _host + ":" + _port);
 		}
 
 		#region [.NET Framework General-proxy properties]

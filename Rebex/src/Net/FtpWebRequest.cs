@@ -464,13 +464,11 @@ namespace Rebex.Net
 		{
 			get
 			{
-				string[] args = new string[] { "ContentLength" };
-				throw new NotSupportedException(Messages.GetString(typeof (FtpStrings), "WebRequestNotSupported", args));
+				throw new NotSupportedException(Messages.GetString(typeof (FtpStrings), "WebRequestNotSupported", "ContentLength"));
 			}
 			set
 			{
-				string[] args = new string[] { "ContentLength" };
-				throw new NotSupportedException(Messages.GetString(typeof (FtpStrings), "WebRequestNotSupported", args));
+				throw new NotSupportedException(Messages.GetString(typeof (FtpStrings), "WebRequestNotSupported", "ContentLength"));
 			}
 		}
 
@@ -553,9 +551,8 @@ namespace Rebex.Net
 				lock (this)
 				{
 					CheckState ();
-					// The match ignores case, e.g. "get" gives RETR. IsInterned returns null for a
-					// string that is not interned, and null falls to default.
-					switch(string.IsInterned(value.ToUpper()))
+					// The match ignores case, e.g. "get" gives RETR.
+					switch(value.ToUpper())
 					{
 						case "GET":
 						case "RETR":

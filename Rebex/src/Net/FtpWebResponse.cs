@@ -79,8 +79,7 @@ namespace Rebex.Net
 			// Always throws; the transfer size is not tracked here.
 			get
 			{
-				string[] args = new string[] { "ContentLength" };
-				throw new NotSupportedException(Messages.GetString(typeof (FtpStrings), "WebRequestNotSupported", args));
+				throw new NotSupportedException(Messages.GetString(typeof (FtpStrings), "WebRequestNotSupported", "ContentLength"));
 			}
 		}
 
