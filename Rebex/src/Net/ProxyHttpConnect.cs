@@ -12,14 +12,14 @@ namespace Rebex.Net
 	/// </summary>
 	internal class ProxyHttpConnect: ProxyBase
 	{
-		byte[] r; // received data buffer
+		byte[] receiveBuffer;
 		string request;
 
 		public ProxyHttpConnect(Socket socket): base(socket)
 		{
-			// The first 12 bytes hold the status line prefix. After that only r[0] is used, one
-			// header byte at a time.
-			r = new byte[16];
+			// The first 12 bytes hold the status line prefix. After that only receiveBuffer[0] is
+			// used, one header byte at a time.
+			receiveBuffer = new byte[16];
 		}
 
 		public override IAsyncResult BeginAccept(AsyncCallback callback, object state)
@@ -172,15 +172,15 @@ namespace Rebex.Net
 				// arrive. For example, "HTTP/1.1 200" is the version plus the status code.
 				if (offset < 12)
 				{
-					Socket.BeginReceive(r, offset, 12 - offset, SocketFlags.None, new AsyncCallback(Connect2), offset);
+					Socket.BeginReceive(receiveBuffer, offset, 12 - offset, SocketFlags.None, new AsyncCallback(Connect2), offset);
 					return;
 				}
 
 
-				string response = Encoding.ASCII.GetString(r, 0, 12);
+				string response = Encoding.ASCII.GetString(receiveBuffer, 0, 12);
 
 				MemoryStream ms = new System.IO.MemoryStream();
-				ms.Write(r, 0, 12);
+				ms.Write(receiveBuffer, 0, 12);
 
 				if (response.Substring(0, 5) != "HTTP/")
 					throw new ProxySocketException(
@@ -190,7 +190,7 @@ namespace Rebex.Net
 
 				// The rest is read one byte at a time so that nothing after the header block is
 				// taken from the socket. Those later bytes belong to the tunnelled stream.
-				Socket.BeginReceive(r, 0, 1, SocketFlags.None, new AsyncCallback(Connect3), ms);
+				Socket.BeginReceive(receiveBuffer, 0, 1, SocketFlags.None, new AsyncCallback(Connect3), ms);
 			}
 			catch (Exception e)
 			{
@@ -205,7 +205,7 @@ namespace Rebex.Net
 			{
 				int c = Socket.EndReceive(result);
 				MemoryStream ms = (System.IO.MemoryStream)result.AsyncState;
-				ms.Write(r, 0, c);
+				ms.Write(receiveBuffer, 0, c);
 
 				if (c == 0 || !Socket.Connected)
 					throw new ProxySocketException(
@@ -219,7 +219,7 @@ namespace Rebex.Net
 				// size - 4 stays in range.
 				if (!(response[size - 4] == 13 && response[size - 3] == 10 && response[size - 2] == 13 && response[size - 1] == 10))
 				{
-					Socket.BeginReceive(r, 0, 1, SocketFlags.None, new AsyncCallback(Connect3), ms);
+					Socket.BeginReceive(receiveBuffer, 0, 1, SocketFlags.None, new AsyncCallback(Connect3), ms);
 					return;
 				}
 
