@@ -100,7 +100,7 @@ namespace Rebex.Net
 			// A substituted item is tagged Custom. An item changed in place keeps the system set
 			// by the built-in parser.
 			if (e.Item != item)
-				e.Item.ItemType = FtpItemSystem.Custom;
+				e.Item.ItemSystem = FtpItemSystem.Custom;
 
 			return e.Item;
 		}
@@ -132,7 +132,7 @@ namespace Rebex.Net
 			get { return _type == FtpItemType.Symlink; }
 		}
 
-		internal FtpItemSystem ItemType
+		internal FtpItemSystem ItemSystem
 		{
 			get { return _system; }
 			set { _system = value; }
