@@ -39,7 +39,7 @@ namespace NetManager {
                 _ftp.Disconnect();
             }
         }
-        private XmlSerializer XML_FILTLIST = new XmlSerializer(typeof(List<MyFileInfo>));
+        private XmlSerializer XML_FILELIST = new XmlSerializer(typeof(List<MyFileInfo>));
         public Processor(string the_name, string the_host, ushort the_port) {
             name = the_name;
             host = the_host;
@@ -485,7 +485,7 @@ namespace NetManager {
                 return;
             FileStream fs = new FileStream(fn, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
             try {
-                var l = (XML_FILTLIST.Deserialize(fs) as List<MyFileInfo>);
+                var l = (XML_FILELIST.Deserialize(fs) as List<MyFileInfo>);
                 foreach (MyFileInfo mi in l)
                     myinfolst.Add(mi);
             } catch (Exception) {
@@ -496,7 +496,7 @@ namespace NetManager {
         }
         private void SaveFileInfosToFile(string fn, List<MyFileInfo> myinfolst) {
             FileStream fs = new FileStream(fn, FileMode.Create, FileAccess.Write, FileShare.Read);
-            XML_FILTLIST.Serialize(fs, myinfolst);
+            XML_FILELIST.Serialize(fs, myinfolst);
             fs.Close();
         }
         private void ConvertFileInfos(List<FileInfo> src, List<MyFileInfo> des) {
@@ -552,12 +552,11 @@ namespace NetManager {
             if (!ftpConnected)
                 return "Error";
             try {
-                string sFileName, subid, lspname;
+                string groupid, subid, lspname;
                 string[] ss = name.Split('_');
                 if (ss.Length == 3) {
-                    string mid = ss[2]; //mediaplayerid;
                     subid = ss[1];
-                    sFileName = ss[0];
+                    groupid = ss[0];
                 }
                 else {
                     return "Error";
@@ -571,13 +570,13 @@ namespace NetManager {
                     //单机级，直接访问
                     lspname = name + ".lsp";
                 }
-                else if (_ftp.FileExists(string.Format("{0}_{1}_ALL.lsp", sFileName, subid))) {
+                else if (_ftp.FileExists(string.Format("{0}_{1}_ALL.lsp", groupid, subid))) {
                     //区域级
-                    lspname = string.Format("{0}_{1}_ALL.lsp", sFileName, subid);
+                    lspname = string.Format("{0}_{1}_ALL.lsp", groupid, subid);
                 }
-                else if (_ftp.FileExists(string.Format("{0}_ALL.lsp", sFileName))) {
+                else if (_ftp.FileExists(string.Format("{0}_ALL.lsp", groupid))) {
                     //播出级
-                    lspname = string.Format("{0}_ALL.lsp", sFileName);
+                    lspname = string.Format("{0}_ALL.lsp", groupid);
                 }
                 if (!lspname.Equals(string.Empty)) {
                     //LSP文件处理
@@ -654,13 +653,13 @@ namespace NetManager {
             nTranValue = 0;
             if (OnTransfer != null)
                 OnTransfer(nTranTotal, nTranValue, "开始发送节目文件（" + name + "）");
-            string sYSWJGXLB = strOwner + "_refresh.lst";
+            string sRefreshList = strOwner + "_refresh.lst";
             try {
-                if (_ftp.FileExists(sYSWJGXLB)) {
-                    nTranTotal = _ftp.GetFileLength(sYSWJGXLB);
-                    _ftp.GetFile(sYSWJGXLB, root + sYSWJGXLB);
-                    if (File.Exists(root + sYSWJGXLB)) {
-                        LoadFileInfosFromFile(root + sYSWJGXLB, oldfiles);
+                if (_ftp.FileExists(sRefreshList)) {
+                    nTranTotal = _ftp.GetFileLength(sRefreshList);
+                    _ftp.GetFile(sRefreshList, root + sRefreshList);
+                    if (File.Exists(root + sRefreshList)) {
+                        LoadFileInfosFromFile(root + sRefreshList, oldfiles);
                         if (oldfiles.Count != 0) {
                             CompFileInfos(wholefiles, oldfiles, uploadfiles);
                         }
@@ -766,9 +765,9 @@ namespace NetManager {
                     File.Delete(root + lspfilename + ".lsp");
                 }
                 ClearFTPFiles(ref oldfiles);
-                SaveFileInfosToFile(root + sYSWJGXLB, oldfiles);
-                _ftp.PutFile(root + sYSWJGXLB, sYSWJGXLB);
-                File.Delete(root + sYSWJGXLB);
+                SaveFileInfosToFile(root + sRefreshList, oldfiles);
+                _ftp.PutFile(root + sRefreshList, sRefreshList);
+                File.Delete(root + sRefreshList);
             }
             catch {
                 if (OnTransfer != null)
