@@ -66,7 +66,7 @@ namespace Rebex.Net
 					0);
 				Socket.Bind(ep);
 				Socket.Listen(0);
-				_asyncResult.SetResult((IPEndPoint)Socket.LocalEndPoint);
+				_asyncResult.SetResult(Socket.LocalEndPoint);
 			}
 			catch (Exception e)
 			{
